@@ -1,0 +1,560 @@
+// Replaces the commercial CAD library's file reading and writing (WW.Cad.IO), which no registry serves:
+// ASCII DXF of the entities in Entities.cs. DWG is a stand-in: the same DXF text under a .dwg name.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using WW.Cad.Base;
+using WW.Cad.Model;
+using WW.Cad.Model.Entities;
+using WW.Cad.Model.Objects;
+using WW.Cad.Model.Tables;
+using WW.Math;
+
+namespace WW.Cad.IO
+{
+	public static class DxfReader
+	{
+		public static DxfModel Read(string path) { return new DxfTextReader(File.ReadAllLines(path)).Read(); }
+	}
+
+	public static class DxfWriter
+	{
+		public static void Write(string path, DxfModel model)
+		{
+			using (StreamWriter w = new StreamWriter(path))
+				new DxfTextWriter(w).Write(model);
+		}
+	}
+
+	/// <summary>Stand-in: no binary DWG; reads the DXF text that DwgWriter writes.</summary>
+	public static class DwgReader
+	{
+		public static DxfModel Read(string path) { return DxfReader.Read(path); }
+	}
+
+	/// <summary>Stand-in: no binary DWG; writes the same text as DxfWriter.</summary>
+	public static class DwgWriter
+	{
+		public static void Write(string path, DxfModel model) { DxfWriter.Write(path, model); }
+	}
+
+	/// <summary>One DXF record: its type (group 0) and the group pairs up to the next record.</summary>
+	internal class DxfRecord
+	{
+		internal string Type;
+		internal readonly List<KeyValuePair<int, string>> Pairs = new List<KeyValuePair<int, string>>();
+
+		internal string S(int code, string otherwise = null)
+		{
+			foreach (KeyValuePair<int, string> p in Pairs)
+				if (p.Key == code)
+					return p.Value;
+			return otherwise;
+		}
+
+		internal double D(int code, double otherwise = 0)
+		{
+			string s = S(code);
+			double d;
+			if (s == null)
+				return otherwise;
+			if (!double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out d))
+				throw new DxfException("Bad number", new DxfMessage(Type + ": group " + code + " holds " + s));
+			return d;
+		}
+
+		internal int I(int code) { return (int)D(code); }
+
+		internal Point3D P(int code) { return new Point3D(D(code), D(code + 10), D(code + 20)); }
+
+		internal double Radians(int code) { return D(code) * System.Math.PI / 180; }
+	}
+
+	internal class DxfTextReader
+	{
+		// The standard colour table for indices 1 to 9.
+		private static readonly int[] indexColors = { 0xFF0000, 0xFFFF00, 0x00FF00, 0x00FFFF, 0x0000FF, 0xFF00FF, 0xFFFFFF, 0x414141, 0x808080 };
+
+		private readonly List<DxfRecord> records = new List<DxfRecord>();
+		private readonly DxfModel model = new DxfModel(DxfVersion.Dxf15);
+		private int next;
+
+		internal DxfTextReader(string[] lines)
+		{
+			for (int i = 0; i + 1 < lines.Length; i += 2)
+			{
+				int code;
+				if (!int.TryParse(lines[i].Trim(), out code))
+					throw new DxfException("Not a DXF file", new DxfMessage("line " + (i + 1) + ": " + lines[i]));
+				if (code == 0)
+					records.Add(new DxfRecord { Type = lines[i + 1].Trim() });
+				else if (records.Count > 0)
+					records[records.Count - 1].Pairs.Add(new KeyValuePair<int, string>(code, lines[i + 1].TrimEnd('\r')));
+			}
+		}
+
+		internal DxfModel Read()
+		{
+			string section = null;
+			DxfBlock block = null;
+			while (next < records.Count)
+			{
+				DxfRecord r = records[next++];
+				if (r.Type == "SECTION")
+				{
+					section = r.S(2);
+					int units = r.Pairs.FindIndex(p => p.Key == 9 && p.Value == "$INSUNITS");
+					if (units >= 0)
+						model.Header.InsUnits = (DrawingUnits)int.Parse(r.Pairs[units + 1].Value.Trim());
+				}
+				else if (r.Type == "LTYPE")
+					Get(model.LineTypes, r.S(2), n => new DxfLineType(n)).Pattern = r.Pairs.FindAll(p => p.Key == 49).ConvertAll(p => double.Parse(p.Value, CultureInfo.InvariantCulture)).ToArray();
+				else if (r.Type == "STYLE")
+					Get(model.TextStyles, r.S(2), n => new DxfTextStyle(n));
+				else if (r.Type == "LAYER")
+				{
+					DxfLayer layer = Get(model.Layers, r.S(2), n => new DxfLayer(n));
+					int index = r.I(62);
+					layer.Enabled = index >= 0;
+					int rgb = r.S(420) != null ? r.I(420) : System.Math.Abs(index) >= 1 && System.Math.Abs(index) <= 9 ? indexColors[System.Math.Abs(index) - 1] : 0xFFFFFF;
+					layer.Color = Color.CreateFromRgb((byte)(rgb >> 16), (byte)(rgb >> 8), (byte)rgb);
+					layer.LineType = Get(model.LineTypes, r.S(6, "CONTINUOUS"), n => new DxfLineType(n));
+				}
+				else if (r.Type == "BLOCK")
+				{
+					string name = r.S(2, "");
+					block = name.StartsWith("*") ? null : Get(model.Blocks, name, n => new DxfBlock(n));
+				}
+				else if (r.Type == "ENDBLK")
+					block = null;
+				else if (section == "BLOCKS" && block != null || section == "ENTITIES")
+				{
+					DxfEntity e = Entity(r);
+					if (e == null)
+						continue;
+					if (block != null)
+						block.Entities.Add(e);
+					else if (r.I(67) == 1)
+						(r.S(410) == null ? model.ActiveLayout : Get(model.Layouts, r.S(410), n => new DxfLayout(n))).Entities.Add(e);
+					else
+						model.Entities.Add(e);
+				}
+			}
+			return model;
+		}
+
+		private static T Get<T>(DxfNamedCollection<T> collection, string name, Func<string, T> make) where T : DxfNamedObject
+		{
+			T item = collection.Find(name);
+			if (item == null)
+			{
+				item = make(name);
+				collection.Add(item);
+			}
+			return item;
+		}
+
+		/// <summary>The records that follow a POLYLINE or INSERT, up to its SEQEND.</summary>
+		private List<DxfRecord> Followers(string type)
+		{
+			List<DxfRecord> list = new List<DxfRecord>();
+			while (next < records.Count && records[next].Type == type)
+				list.Add(records[next++]);
+			if (next < records.Count && records[next].Type == "SEQEND")
+				next++;
+			return list;
+		}
+
+		private DxfEntity Entity(DxfRecord r)
+		{
+			DxfEntity e;
+			switch (r.Type)
+			{
+				case "POINT":
+					e = new DxfPoint(r.D(10), r.D(20), r.D(30));
+					break;
+				case "LINE":
+					e = new DxfLine(r.P(10), r.P(11));
+					break;
+				case "CIRCLE":
+					DxfCircle circle = new DxfCircle(new Point2D(), r.D(40));
+					circle.Center = r.P(10);
+					e = circle;
+					break;
+				case "ARC":
+					e = new DxfArc(r.P(10), r.D(40), r.Radians(50), r.Radians(51));
+					break;
+				case "TEXT":
+				case "ATTRIB":
+					DxfText text = r.Type == "TEXT" ? new DxfText("", new Point3D(), 0) : new DxfAttribute(new DxfAttributeDefinition { TagString = r.S(2) });
+					text.Text = r.S(1, "");
+					text.AlignmentPoint1 = r.P(10);
+					text.Height = r.D(40);
+					text.AlignmentPoint2 = r.P(11);
+					text.Rotation = r.Radians(50);
+					text.Style = Get(model.TextStyles, r.S(7, "STANDARD"), n => new DxfTextStyle(n));
+					text.HorizontalAlignment = (TextHorizontalAlignment)r.I(72);
+					text.VerticalAlignment = (TextVerticalAlignment)r.I(r.Type == "TEXT" ? 73 : 74);
+					e = text;
+					break;
+				case "MTEXT":
+					DxfMText mtext = new DxfMText();
+					foreach (KeyValuePair<int, string> p in r.Pairs)
+						if (p.Key == 3)
+							mtext.Text += p.Value;
+					mtext.Text += r.S(1, "");
+					mtext.Height = r.D(40);
+					mtext.InsertionPoint = r.P(10);
+					e = mtext;
+					break;
+				case "LWPOLYLINE":
+					DxfLwPolyline lw = new DxfLwPolyline();
+					lw.Closed = (r.I(70) & 1) != 0;
+					lw.Elevation = r.D(38);
+					foreach (KeyValuePair<int, string> p in r.Pairs)
+					{
+						if (p.Key == 10)
+							lw.Vertices.Add(new DxfLwPolyline.Vertex());
+						if (lw.Vertices.Count == 0 || p.Key != 10 && p.Key != 20 && p.Key != 42)
+							continue;
+						DxfLwPolyline.Vertex v = lw.Vertices[lw.Vertices.Count - 1];
+						double d = double.Parse(p.Value, CultureInfo.InvariantCulture);
+						if (p.Key == 10)
+							v.X = d;
+						else if (p.Key == 20)
+							v.Y = d;
+						else
+							v.Bulge = d;
+						lw.Vertices[lw.Vertices.Count - 1] = v;
+					}
+					e = lw;
+					break;
+				case "POLYLINE":
+					bool closed = (r.I(70) & 1) != 0;
+					List<DxfRecord> vertices = Followers("VERTEX");
+					if ((r.I(70) & 8) != 0)
+					{
+						DxfPolyline3D poly3 = new DxfPolyline3D();
+						poly3.Closed = closed;
+						foreach (DxfRecord v in vertices)
+							poly3.Vertices.Add(new DxfVertex3D(v.P(10)));
+						e = poly3;
+					}
+					else
+					{
+						DxfPolyline2D poly2 = new DxfPolyline2D();
+						poly2.Closed = closed;
+						foreach (DxfRecord v in vertices)
+						{
+							DxfVertex2D vertex = new DxfVertex2D(new Point2D(v.D(10), v.D(20)));
+							vertex.Bulge = v.D(42);
+							poly2.Vertices.Add(vertex);
+						}
+						e = poly2;
+					}
+					break;
+				case "3DFACE":
+					e = new Dxf3DFace(r.P(10), r.P(11), r.P(12), r.P(13));
+					break;
+				case "INSERT":
+					DxfInsert insert = new DxfInsert(Get(model.Blocks, r.S(2, ""), n => new DxfBlock(n)), r.P(10));
+					insert.ScaleFactor = new Vector3D(r.D(41, 1), r.D(42, 1), r.D(43, 1));
+					insert.Rotation = r.Radians(50);
+					if (r.I(66) == 1)
+						foreach (DxfRecord a in Followers("ATTRIB"))
+							insert.Attributes.Add((DxfAttribute)Entity(a));
+					e = insert;
+					break;
+				case "SPLINE":
+					DxfSpline spline = new DxfSpline();
+					List<KeyValuePair<int, string>> fit = r.Pairs.FindAll(p => p.Key == 11 || p.Key == 21 || p.Key == 31);
+					for (int i = 0; i + 2 < fit.Count; i += 3)
+						spline.FitPoints.Add(new Point3D(double.Parse(fit[i].Value, CultureInfo.InvariantCulture),
+							double.Parse(fit[i + 1].Value, CultureInfo.InvariantCulture), double.Parse(fit[i + 2].Value, CultureInfo.InvariantCulture)));
+					e = spline;
+					break;
+				default:
+					return null;
+			}
+			e.Layer = Get(model.Layers, r.S(8, "0"), n => new DxfLayer(n));
+			string lineType = r.S(6);
+			if (lineType != null && lineType.ToUpper() != "BYLAYER")
+				e.LineType = Get(model.LineTypes, lineType, n => new DxfLineType(n));
+			int index = System.Math.Abs(r.I(62));
+			int rgb = r.S(420) != null ? r.I(420) : index >= 1 && index <= 9 ? indexColors[index - 1] : -1;
+			if (rgb >= 0)
+				e.Color = EntityColor.CreateFromRgb((byte)(rgb >> 16), (byte)(rgb >> 8), (byte)rgb);
+			return e;
+		}
+	}
+
+	internal class DxfTextWriter : IEntityVisitor
+	{
+		private readonly TextWriter w;
+		private string layout;
+
+		internal DxfTextWriter(TextWriter w) { this.w = w; }
+
+		private void Pair(int code, object value)
+		{
+			w.WriteLine(code);
+			w.WriteLine(value is double ? ((double)value).ToString("R", CultureInfo.InvariantCulture) : Convert.ToString(value, CultureInfo.InvariantCulture));
+		}
+
+		private void Point(int code, Point3D p)
+		{
+			Pair(code, p.X);
+			Pair(code + 10, p.Y);
+			Pair(code + 20, p.Z);
+		}
+
+		private static int Rgb(byte r, byte g, byte b) { return r << 16 | g << 8 | b; }
+
+		private static double Degrees(double radians) { return radians * 180 / System.Math.PI; }
+
+		internal void Write(DxfModel model)
+		{
+			Pair(0, "SECTION");
+			Pair(2, "HEADER");
+			Pair(9, "$ACADVER");
+			Pair(1, "AC1015");
+			Pair(9, "$INSUNITS");
+			Pair(70, (int)model.Header.InsUnits);
+			if (model.Header.Extents.Initialized)
+			{
+				Pair(9, "$EXTMIN");
+				Point(10, model.Header.Extents.Min);
+				Pair(9, "$EXTMAX");
+				Point(10, model.Header.Extents.Max);
+			}
+			Pair(0, "ENDSEC");
+			Pair(0, "SECTION");
+			Pair(2, "TABLES");
+			Pair(0, "TABLE");
+			Pair(2, "LTYPE");
+			foreach (DxfLineType lineType in model.LineTypes)
+			{
+				Pair(0, "LTYPE");
+				Pair(2, lineType.Name);
+				Pair(70, 0);
+				Pair(3, "");
+				Pair(72, 65);
+				Pair(73, lineType.Pattern.Length);
+				double length = 0;
+				foreach (double dash in lineType.Pattern)
+					length += System.Math.Abs(dash);
+				Pair(40, length);
+				foreach (double dash in lineType.Pattern)
+					Pair(49, dash);
+			}
+			Pair(0, "ENDTAB");
+			Pair(0, "TABLE");
+			Pair(2, "LAYER");
+			foreach (DxfLayer layer in model.Layers)
+			{
+				Pair(0, "LAYER");
+				Pair(2, layer.Name);
+				Pair(70, 0);
+				Pair(62, layer.Enabled ? 7 : -7);
+				Pair(420, Rgb(layer.Color.R, layer.Color.G, layer.Color.B));
+				Pair(6, layer.LineType.Name);
+			}
+			Pair(0, "ENDTAB");
+			Pair(0, "TABLE");
+			Pair(2, "STYLE");
+			foreach (DxfTextStyle style in model.TextStyles)
+			{
+				Pair(0, "STYLE");
+				Pair(2, style.Name);
+				Pair(70, 0);
+				Pair(40, 0.0);
+				Pair(41, 1.0);
+				Pair(3, "txt");
+			}
+			Pair(0, "ENDTAB");
+			Pair(0, "ENDSEC");
+			Pair(0, "SECTION");
+			Pair(2, "BLOCKS");
+			foreach (DxfBlock block in model.Blocks)
+			{
+				Pair(0, "BLOCK");
+				Pair(8, "0");
+				Pair(2, block.Name);
+				Pair(70, 0);
+				Point(10, new Point3D());
+				Pair(3, block.Name);
+				Entities(block.Entities);
+				Pair(0, "ENDBLK");
+				Pair(8, "0");
+			}
+			Pair(0, "ENDSEC");
+			Pair(0, "SECTION");
+			Pair(2, "ENTITIES");
+			Entities(model.Entities);
+			foreach (DxfLayout paper in model.Layouts)
+			{
+				layout = paper.Name;
+				Entities(paper.Entities);
+			}
+			layout = null;
+			Pair(0, "ENDSEC");
+			Pair(0, "EOF");
+		}
+
+		private void Entities(List<DxfEntity> entities)
+		{
+			foreach (DxfEntity e in entities)
+				e.Accept(this);
+		}
+
+		private void Common(string type, DxfEntity e)
+		{
+			Pair(0, type);
+			if (layout != null)
+			{
+				Pair(67, 1);
+				Pair(410, layout);
+			}
+			Pair(8, e.Layer == null ? "0" : e.Layer.Name);
+			if (e.LineType != null)
+				Pair(6, e.LineType.Name);
+			if (e.Color.IsSet)
+				Pair(420, Rgb(e.Color.R, e.Color.G, e.Color.B));
+		}
+
+		public void Visit(DxfPoint point)
+		{
+			Common("POINT", point);
+			Point(10, point.Position);
+		}
+
+		public void Visit(DxfLine line)
+		{
+			Common("LINE", line);
+			Point(10, line.Start);
+			Point(11, line.End);
+		}
+
+		public void Visit(DxfCircle circle)
+		{
+			Common("CIRCLE", circle);
+			Point(10, circle.Center);
+			Pair(40, circle.Radius);
+		}
+
+		public void Visit(DxfArc arc)
+		{
+			Common("ARC", arc);
+			Point(10, arc.Center);
+			Pair(40, arc.Radius);
+			Pair(50, Degrees(arc.StartAngle));
+			Pair(51, Degrees(arc.EndAngle));
+		}
+
+		public void Visit(DxfText text)
+		{
+			DxfAttribute attribute = text as DxfAttribute;
+			Common(attribute == null ? "TEXT" : "ATTRIB", text);
+			Point(10, text.AlignmentPoint1);
+			Pair(40, text.Height);
+			Pair(1, text.Text);
+			Pair(50, Degrees(text.Rotation));
+			Pair(7, text.Style == null ? "STANDARD" : text.Style.Name);
+			Pair(72, (int)text.HorizontalAlignment);
+			Point(11, text.AlignmentPoint2);
+			if (attribute != null)
+			{
+				Pair(2, attribute.TagString);
+				Pair(70, 0);
+				Pair(74, (int)text.VerticalAlignment);
+			}
+			else
+				Pair(73, (int)text.VerticalAlignment);
+		}
+
+		public void Visit(DxfMText text)
+		{
+			Common("MTEXT", text);
+			Point(10, text.InsertionPoint);
+			Pair(40, text.Height);
+			Pair(1, text.Text);
+		}
+
+		public void Visit(DxfLwPolyline polyline)
+		{
+			Common("LWPOLYLINE", polyline);
+			Pair(90, polyline.Vertices.Count);
+			Pair(70, polyline.Closed ? 1 : 0);
+			Pair(38, polyline.Elevation);
+			foreach (DxfLwPolyline.Vertex v in polyline.Vertices)
+			{
+				Pair(10, v.X);
+				Pair(20, v.Y);
+				Pair(42, v.Bulge);
+			}
+		}
+
+		private void Polyline(DxfEntity polyline, bool closed, bool is3D, List<Point3D> points, List<double> bulges)
+		{
+			Common("POLYLINE", polyline);
+			Pair(66, 1);
+			Point(10, new Point3D());
+			Pair(70, (closed ? 1 : 0) | (is3D ? 8 : 0));
+			for (int i = 0; i < points.Count; i++)
+			{
+				Common("VERTEX", polyline);
+				Point(10, points[i]);
+				Pair(42, bulges[i]);
+				Pair(70, is3D ? 32 : 0);
+			}
+			Common("SEQEND", polyline);
+		}
+
+		public void Visit(DxfPolyline2D polyline)
+		{
+			Polyline(polyline, polyline.Closed, false, polyline.Vertices.ConvertAll(v => new Point3D(v.X, v.Y, 0)), polyline.Vertices.ConvertAll(v => v.Bulge));
+		}
+
+		public void Visit(DxfPolyline3D polyline)
+		{
+			Polyline(polyline, polyline.Closed, true, polyline.Vertices.ConvertAll(v => new Point3D(v.X, v.Y, v.Z)), polyline.Vertices.ConvertAll(v => 0.0));
+		}
+
+		public void Visit(Dxf3DFace face)
+		{
+			Common("3DFACE", face);
+			for (int i = 0; i < 4; i++)
+				Point(10 + i, face.Points[System.Math.Min(i, face.Points.Count - 1)]);
+		}
+
+		public void Visit(DxfInsert insert)
+		{
+			Common("INSERT", insert);
+			if (insert.Attributes.Count > 0)
+				Pair(66, 1);
+			Pair(2, insert.Block.Name);
+			Point(10, insert.InsertionPoint);
+			Pair(41, insert.ScaleFactor.X);
+			Pair(42, insert.ScaleFactor.Y);
+			Pair(43, insert.ScaleFactor.Z);
+			Pair(50, Degrees(insert.Rotation));
+			foreach (DxfAttribute attribute in insert.Attributes)
+				Visit(attribute);
+			if (insert.Attributes.Count > 0)
+				Common("SEQEND", insert);
+		}
+
+		public void Visit(DxfSpline spline)
+		{
+			Common("SPLINE", spline);
+			Pair(70, 0);
+			Pair(71, 3);
+			Pair(72, 0);
+			Pair(73, 0);
+			Pair(74, spline.FitPoints.Count);
+			foreach (Point3D p in spline.FitPoints)
+				Point(11, p);
+		}
+	}
+}
