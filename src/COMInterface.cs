@@ -600,13 +600,12 @@ namespace cadlibwrapper
 					try
 					{
 						modelExport.Layouts.Add(l);
+						currentLayout = l;
 					}
 					catch (Exception )
 					{
 						currentLayout = modelExport.ActiveLayout;
 					}
-					// currentLayout ends up as the new layout object even when adding it failed.
-					currentLayout = l;
 				}
 			}
 			return true;
@@ -757,8 +756,6 @@ namespace cadlibwrapper
 						{
 							textStr = outList[i];
 							text.Text = textStr;
-							// A matched text is added here, and then added again after the loop.
-							currentLayout.Entities.Add(text);
 						}
 					}
 					currentLayout.Entities.Add(text);
@@ -775,15 +772,11 @@ namespace cadlibwrapper
 
 		public bool WriteLayerFunc(string layerName, int color, string ltypeName)
 		{
-			WW.Cad.Model.Tables.DxfLayer layer = new WW.Cad.Model.Tables.DxfLayer(layerName);
+			// A layer that exists already (made by an earlier entity or a border) gets the colour
+			// and line type too.
+			WW.Cad.Model.Tables.DxfLayer layer = getDxfLayer(layerName);
 			WW.Cad.Model.Entities.EntityColor c = getDxfColorValue(color);
 			layer.Color = WW.Cad.Model.Color.CreateFromRgb(c.R, c.G, c.B);
-			// When a layer with this name already exists, the new layer object is not added, and
-			// the colour and line type below are applied only to the unused object.
-			if (modelExport.Layers.Contains(layerName) == false)
-			{
-				modelExport.Layers.Add(layer);
-			}
 
 			for (int i = 0; i < modelExport.LineTypes.Count; i++)
 			{
@@ -849,8 +842,9 @@ namespace cadlibwrapper
 					StartAngle = Math.Atan2(v1.Y, v1.X);
 				}
 
-				// This arc gets neither a layer nor a colour, unlike the circle branch.
 				WW.Cad.Model.Entities.DxfArc arc = new WW.Cad.Model.Entities.DxfArc(center, Radius, StartAngle, EndAngle);
+				arc.Layer = getDxfLayer(layerName);
+				arc.Color = getDxfColorValue(color);
 				currentLayout.Entities.Add(arc);
 			}
 			return true;
@@ -895,6 +889,12 @@ namespace cadlibwrapper
 		public bool WriteSplineFunc(string layerID, int color, string ltype, int lscale, List<double> x, List<double> y, List<double> z, List<double> Bulge)
 		{
 			WW.Cad.Model.Entities.DxfSpline spline = new WW.Cad.Model.Entities.DxfSpline();
+			spline.Layer = getDxfLayer(layerID);
+			spline.Color = getDxfColorValue(color);
+			spline.LineType = getDxfLineType(ltype);
+			for (int i = 0; i < x.Count; i++)
+				spline.FitPoints.Add(new WW.Math.Point3D(x[i], y[i], z[i]));
+			currentLayout.Entities.Add(spline);
 			return true;
 		}
 
@@ -1423,6 +1423,14 @@ namespace cadlibwrapper
 				}
 			}
 
+			// The plot rotation is turned into a counterclockwise-from-east angle once, for every
+			// north block alike.
+			plotRotation = 450 - plotRotation;
+			while (plotRotation > 360)
+				plotRotation = plotRotation - 360;
+			while (plotRotation < 0)
+				plotRotation = plotRotation + 360;
+
 			foreach (WW.Cad.Model.Entities.DxfEntity entity in model2.Entities)
 			{
 				try  // Test for DxfInsert
@@ -1432,14 +1440,6 @@ namespace cadlibwrapper
 					// rotation so that the north arrow follows the plot.
 					if (insert.Block.Name.ToUpper().Contains("NORTH"))
 					{
-						// plotRotation is converted again for every north block it finds, so a
-						// second such block is turned by a different amount.
-						plotRotation = 450 - plotRotation;
-						while (plotRotation > 360)
-							plotRotation = plotRotation - 360;
-						while (plotRotation < 0)
-							plotRotation = plotRotation + 360;
-
 						double rotation = insert.Rotation;
 						insert.Rotation = rotation - plotRotation * Math.PI / 180;
 					}

@@ -80,9 +80,10 @@ public class ImportExportTests
 		CadLib cad = new CadLib();
 		Assert.True(cad.WriteDrawing(file, 0, 0, 0));
 		cad.WriteLayout(true, 0, 0, 0);
-		cad.WriteLayerFunc("SURVEY", 0x0000FF, "CONTINUOUS");
 		cad.WritePointFunc("SURVEY", 0x00FF00, 100.25, 200.5, 12.75);
 		cad.WriteLineFunc("SURVEY", 0, "DASHED", 1, 0, 0, 1, 10, 0, 2E+12);
+		cad.WriteLayerFunc("SURVEY", 0x0000FF, "dashed");
+		cad.WriteSplineFunc("SURVEY", 0xFF, "CONTINUOUS", 1, new List<double> { 0, 1, 2 }, new List<double> { 0, 1, 0 }, new List<double> { 0, 0, 0 }, null);
 		cad.WriteArcFunc("SURVEY", 0xFF, 0, 10, 0, 0, 0, 0, 10);
 		cad.WriteArcFunc("SURVEY", 0xFF, 0, 5, 0, 0, 0, 5, 0);
 		cad.WriteFaceFunc("SURVEY", 0xFF, 0, 0, 0, 1, 0, 0, 1, 1, 0, 0, 1, 0);
@@ -94,6 +95,8 @@ public class ImportExportTests
 		cad.WritePointFunc("SURVEY", 0xFF, 1, 1, 1);
 		cad.WriteLayout(false, 2, 0, 0);
 		cad.WritePointFunc("SURVEY", 0xFF, 2, 2, 2);
+		cad.WriteLayout(false, 2, 0, 0);
+		cad.WritePointFunc("SURVEY", 0xFF, 3, 3, 3);
 		Assert.True(cad.WriteDrawingEnd());
 
 		Assert.True(cad.ReadDrawing(file));
@@ -101,6 +104,7 @@ public class ImportExportTests
 		while (CadLib.layerName(survey) != "SURVEY")
 			survey++;
 		Assert.Equal(0xFF, CadLib.layerColor(survey));
+		Assert.Equal("DASHED", CadLib.layerLtypeName(survey));
 		string layer = null, text = null;
 		double x = 0, y = 0, z = 0, x1 = 0, y1 = 0, z1 = 0, b = 0, h = 0;
 		Assert.Equal(1, CadLib.numberPoints());
@@ -111,6 +115,7 @@ public class ImportExportTests
 		Assert.Equal(1, CadLib.numberArcs());
 		CadLib.arcData(0, ref layer, ref x, ref y, ref x1, ref y1, ref x1, ref y1);
 		Assert.Equal(new[] { 10, 0.0 }, new[] { x, System.Math.Round(y, 9) });
+		Assert.Equal("SURVEY", layer);
 		Assert.Equal(2, CadLib.numberCircles());
 		CadLib.circleData(0, ref layer, ref x, ref y, ref x1, ref y1);
 		Assert.Equal(5.0, y1);
@@ -128,8 +133,14 @@ public class ImportExportTests
 		CadLib.circleData(1, ref layer, ref x, ref y, ref x1, ref y1);
 		Assert.Equal(new[] { 20 + 1.5, 30 + 0.5 }, new[] { x, y });
 
-		string dxf = File.ReadAllText(file);
-		Assert.Contains("\nlayout2\n", dxf);
+		Assert.Equal(1, CadLib.NumberNotImplemented());
+		CadLib.NotImplementedData(0, ref text);
+		Assert.Equal("SPLINE", text);
+
+		// Page 2 written again falls back to the active layout, Layout1.
+		string[] dxf = File.ReadAllLines(file);
+		Assert.Equal(2, System.Array.FindAll(dxf, l => l == "Layout1").Length);
+		Assert.Contains("layout2", dxf);
 		ProcessStartInfo ezdxf = new ProcessStartInfo("/usr/bin/python3",
 			"-c \"import ezdxf, sys; d = ezdxf.readfile(sys.argv[1]); print(len(d.modelspace()))\" " + file);
 		ezdxf.UseShellExecute = false;
@@ -140,7 +151,7 @@ public class ImportExportTests
 			string output = p.StandardOutput.ReadToEnd() + p.StandardError.ReadToEnd();
 			p.WaitForExit();
 			Assert.True(p.ExitCode == 0, output);
-			Assert.Equal("10", output.Trim());
+			Assert.Equal("11", output.Trim());
 		}
 	}
 }

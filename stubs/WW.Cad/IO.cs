@@ -408,9 +408,12 @@ namespace WW.Cad.IO
 				e.Accept(this);
 		}
 
-		private void Common(string type, DxfEntity e)
+		/// <summary>Writes the groups that all entities have; with subclass markers where a reader needs them.</summary>
+		private void Common(string type, DxfEntity e, string subclass = null)
 		{
 			Pair(0, type);
+			if (subclass != null)
+				Pair(100, "AcDbEntity");
 			if (layout != null)
 			{
 				Pair(67, 1);
@@ -421,6 +424,8 @@ namespace WW.Cad.IO
 				Pair(6, e.LineType.Name);
 			if (e.Color.IsSet)
 				Pair(420, Rgb(e.Color.R, e.Color.G, e.Color.B));
+			if (subclass != null)
+				Pair(100, subclass);
 		}
 
 		public void Visit(DxfPoint point)
@@ -475,7 +480,7 @@ namespace WW.Cad.IO
 
 		public void Visit(DxfMText text)
 		{
-			Common("MTEXT", text);
+			Common("MTEXT", text, "AcDbMText");
 			Point(10, text.InsertionPoint);
 			Pair(40, text.Height);
 			Pair(1, text.Text);
@@ -547,7 +552,7 @@ namespace WW.Cad.IO
 
 		public void Visit(DxfSpline spline)
 		{
-			Common("SPLINE", spline);
+			Common("SPLINE", spline, "AcDbSpline");
 			Pair(70, 0);
 			Pair(71, 3);
 			Pair(72, 0);
