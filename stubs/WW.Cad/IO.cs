@@ -313,14 +313,16 @@ namespace WW.Cad.IO
 
 		private static double Degrees(double radians) { return radians * 180 / System.Math.PI; }
 
+		/// <summary>Writes pairs given as code, value, code, value ...</summary>
+		private void Pairs(params object[] pairs)
+		{
+			for (int i = 0; i + 1 < pairs.Length; i += 2)
+				Pair((int)pairs[i], pairs[i + 1]);
+		}
+
 		internal void Write(DxfModel model)
 		{
-			Pair(0, "SECTION");
-			Pair(2, "HEADER");
-			Pair(9, "$ACADVER");
-			Pair(1, "AC1015");
-			Pair(9, "$INSUNITS");
-			Pair(70, (int)model.Header.InsUnits);
+			Pairs(0, "SECTION", 2, "HEADER", 9, "$ACADVER", 1, "AC1015", 9, "$INSUNITS", 70, (int)model.Header.InsUnits);
 			if (model.Header.Extents.Initialized)
 			{
 				Pair(9, "$EXTMIN");
@@ -328,69 +330,30 @@ namespace WW.Cad.IO
 				Pair(9, "$EXTMAX");
 				Point(10, model.Header.Extents.Max);
 			}
-			Pair(0, "ENDSEC");
-			Pair(0, "SECTION");
-			Pair(2, "TABLES");
-			Pair(0, "TABLE");
-			Pair(2, "LTYPE");
+			Pairs(0, "ENDSEC", 0, "SECTION", 2, "TABLES", 0, "TABLE", 2, "LTYPE");
 			foreach (DxfLineType lineType in model.LineTypes)
 			{
-				Pair(0, "LTYPE");
-				Pair(2, lineType.Name);
-				Pair(70, 0);
-				Pair(3, "");
-				Pair(72, 65);
-				Pair(73, lineType.Pattern.Length);
 				double length = 0;
 				foreach (double dash in lineType.Pattern)
 					length += System.Math.Abs(dash);
-				Pair(40, length);
+				Pairs(0, "LTYPE", 2, lineType.Name, 70, 0, 3, "", 72, 65, 73, lineType.Pattern.Length, 40, length);
 				foreach (double dash in lineType.Pattern)
 					Pair(49, dash);
 			}
-			Pair(0, "ENDTAB");
-			Pair(0, "TABLE");
-			Pair(2, "LAYER");
+			Pairs(0, "ENDTAB", 0, "TABLE", 2, "LAYER");
 			foreach (DxfLayer layer in model.Layers)
-			{
-				Pair(0, "LAYER");
-				Pair(2, layer.Name);
-				Pair(70, 0);
-				Pair(62, layer.Enabled ? 7 : -7);
-				Pair(420, Rgb(layer.Color.R, layer.Color.G, layer.Color.B));
-				Pair(6, layer.LineType.Name);
-			}
-			Pair(0, "ENDTAB");
-			Pair(0, "TABLE");
-			Pair(2, "STYLE");
+				Pairs(0, "LAYER", 2, layer.Name, 70, 0, 62, layer.Enabled ? 7 : -7, 420, Rgb(layer.Color.R, layer.Color.G, layer.Color.B), 6, layer.LineType.Name);
+			Pairs(0, "ENDTAB", 0, "TABLE", 2, "STYLE");
 			foreach (DxfTextStyle style in model.TextStyles)
-			{
-				Pair(0, "STYLE");
-				Pair(2, style.Name);
-				Pair(70, 0);
-				Pair(40, 0.0);
-				Pair(41, 1.0);
-				Pair(3, "txt");
-			}
-			Pair(0, "ENDTAB");
-			Pair(0, "ENDSEC");
-			Pair(0, "SECTION");
-			Pair(2, "BLOCKS");
+				Pairs(0, "STYLE", 2, style.Name, 70, 0, 40, 0.0, 41, 1.0, 3, "txt");
+			Pairs(0, "ENDTAB", 0, "ENDSEC", 0, "SECTION", 2, "BLOCKS");
 			foreach (DxfBlock block in model.Blocks)
 			{
-				Pair(0, "BLOCK");
-				Pair(8, "0");
-				Pair(2, block.Name);
-				Pair(70, 0);
-				Point(10, new Point3D());
-				Pair(3, block.Name);
+				Pairs(0, "BLOCK", 8, "0", 2, block.Name, 70, 0, 10, 0.0, 20, 0.0, 30, 0.0, 3, block.Name);
 				Entities(block.Entities);
-				Pair(0, "ENDBLK");
-				Pair(8, "0");
+				Pairs(0, "ENDBLK", 8, "0");
 			}
-			Pair(0, "ENDSEC");
-			Pair(0, "SECTION");
-			Pair(2, "ENTITIES");
+			Pairs(0, "ENDSEC", 0, "SECTION", 2, "ENTITIES");
 			Entities(model.Entities);
 			foreach (DxfLayout paper in model.Layouts)
 			{
@@ -398,8 +361,7 @@ namespace WW.Cad.IO
 				Entities(paper.Entities);
 			}
 			layout = null;
-			Pair(0, "ENDSEC");
-			Pair(0, "EOF");
+			Pairs(0, "ENDSEC", 0, "EOF");
 		}
 
 		private void Entities(List<DxfEntity> entities)
@@ -415,10 +377,7 @@ namespace WW.Cad.IO
 			if (subclass != null)
 				Pair(100, "AcDbEntity");
 			if (layout != null)
-			{
-				Pair(67, 1);
-				Pair(410, layout);
-			}
+				Pairs(67, 1, 410, layout);
 			Pair(8, e.Layer == null ? "0" : e.Layer.Name);
 			if (e.LineType != null)
 				Pair(6, e.LineType.Name);
@@ -452,9 +411,7 @@ namespace WW.Cad.IO
 		{
 			Common("ARC", arc);
 			Point(10, arc.Center);
-			Pair(40, arc.Radius);
-			Pair(50, Degrees(arc.StartAngle));
-			Pair(51, Degrees(arc.EndAngle));
+			Pairs(40, arc.Radius, 50, Degrees(arc.StartAngle), 51, Degrees(arc.EndAngle));
 		}
 
 		public void Visit(DxfText text)
@@ -462,18 +419,10 @@ namespace WW.Cad.IO
 			DxfAttribute attribute = text as DxfAttribute;
 			Common(attribute == null ? "TEXT" : "ATTRIB", text);
 			Point(10, text.AlignmentPoint1);
-			Pair(40, text.Height);
-			Pair(1, text.Text);
-			Pair(50, Degrees(text.Rotation));
-			Pair(7, text.Style == null ? "STANDARD" : text.Style.Name);
-			Pair(72, (int)text.HorizontalAlignment);
+			Pairs(40, text.Height, 1, text.Text, 50, Degrees(text.Rotation), 7, text.Style == null ? "STANDARD" : text.Style.Name, 72, (int)text.HorizontalAlignment);
 			Point(11, text.AlignmentPoint2);
 			if (attribute != null)
-			{
-				Pair(2, attribute.TagString);
-				Pair(70, 0);
-				Pair(74, (int)text.VerticalAlignment);
-			}
+				Pairs(2, attribute.TagString, 70, 0, 74, (int)text.VerticalAlignment);
 			else
 				Pair(73, (int)text.VerticalAlignment);
 		}
@@ -489,14 +438,10 @@ namespace WW.Cad.IO
 		public void Visit(DxfLwPolyline polyline)
 		{
 			Common("LWPOLYLINE", polyline);
-			Pair(90, polyline.Vertices.Count);
-			Pair(70, polyline.Closed ? 1 : 0);
-			Pair(38, polyline.Elevation);
+			Pairs(90, polyline.Vertices.Count, 70, polyline.Closed ? 1 : 0, 38, polyline.Elevation);
 			foreach (DxfLwPolyline.Vertex v in polyline.Vertices)
 			{
-				Pair(10, v.X);
-				Pair(20, v.Y);
-				Pair(42, v.Bulge);
+				Pairs(10, v.X, 20, v.Y, 42, v.Bulge);
 			}
 		}
 
@@ -540,10 +485,7 @@ namespace WW.Cad.IO
 				Pair(66, 1);
 			Pair(2, insert.Block.Name);
 			Point(10, insert.InsertionPoint);
-			Pair(41, insert.ScaleFactor.X);
-			Pair(42, insert.ScaleFactor.Y);
-			Pair(43, insert.ScaleFactor.Z);
-			Pair(50, Degrees(insert.Rotation));
+			Pairs(41, insert.ScaleFactor.X, 42, insert.ScaleFactor.Y, 43, insert.ScaleFactor.Z, 50, Degrees(insert.Rotation));
 			foreach (DxfAttribute attribute in insert.Attributes)
 				Visit(attribute);
 			if (insert.Attributes.Count > 0)
@@ -553,11 +495,7 @@ namespace WW.Cad.IO
 		public void Visit(DxfSpline spline)
 		{
 			Common("SPLINE", spline, "AcDbSpline");
-			Pair(70, 0);
-			Pair(71, 3);
-			Pair(72, 0);
-			Pair(73, 0);
-			Pair(74, spline.FitPoints.Count);
+			Pairs(70, 0, 71, 3, 72, 0, 73, 0, 74, spline.FitPoints.Count);
 			foreach (Point3D p in spline.FitPoints)
 				Point(11, p);
 		}
