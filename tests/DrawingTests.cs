@@ -5,11 +5,11 @@ using Xunit;
 
 public class DrawingTests
 {
-	/// <summary>Whether the pixel at (x, y) times pixelsPerUnit, or one beside it, is dark.</summary>
-	private static bool Dark(Bitmap bitmap, double x, double y, double pixelsPerUnit = 1)
+	/// <summary>Whether the pixel at (x, y) times pixelsPerUnit, or one within reach of it, is dark.</summary>
+	private static bool Dark(Bitmap bitmap, double x, double y, double pixelsPerUnit = 1, int reach = 1)
 	{
-		for (int i = -1; i <= 1; i++)
-			for (int j = -1; j <= 1; j++)
+		for (int i = -reach; i <= reach; i++)
+			for (int j = -reach; j <= reach; j++)
 				if (bitmap.GetPixel((int)(x * pixelsPerUnit) + i, (int)(y * pixelsPerUnit) + j).GetBrightness() < 0.7)
 					return true;
 		return false;
@@ -99,6 +99,7 @@ public class DrawingTests
 			cad.WriteSymbolFunc("NORTHARROW", "0", 30, 10, 0, 1, 90);
 			cad.WritePolyline2DFunc("0", 0, "CONTINUOUS", 1, new List<double> { 0, 40, 40, 0, 0 }, new List<double> { 0, 0, 20, 20, 0 }, new List<double> { 0, 0, 0, 0, 0 });
 			cad.WriteLineFunc("0", 0, "CONTINUOUS", 1, 0, 15, 0, 40, 15, 0);
+			cad.WriteTextFunc("0", 0, 0, 1, "STANDARD", "x", 2, 0, 2, 2, 0);
 		});
 		int width = 0, height = 0;
 		using (Bitmap bitmap = new Bitmap(200, 120))
@@ -106,13 +107,15 @@ public class DrawingTests
 		{
 			g.Clear(Color.White);
 			System.IntPtr hdc = g.GetHdc();
-			Assert.True(new CadLib().DrawBorderFunc(border, ref width, ref height, hdc, new List<string>(), new List<string>(), 0, false));
+			Assert.True(new CadLib().DrawBorderFunc(border, ref width, ref height, hdc, new List<string> { "X" }, new List<string> { "WWWWWWWW" }, 0, false));
 			g.ReleaseHdc(hdc);
 			Assert.True(Dark(bitmap, 100, 25));
 			Assert.False(Dark(bitmap, 100, 75));
 			Assert.True(Dark(bitmap, 60, 50));
 			Assert.True(Dark(bitmap, 160, 50));
 			Assert.False(Dark(bitmap, 150, 40));
+			// The field's long text reaches far beyond where its one letter would end.
+			Assert.True(Dark(bitmap, 75, 84, 1, 10));
 		}
 		Assert.Equal(new[] { 200, 100 }, new[] { width, height });
 	}
