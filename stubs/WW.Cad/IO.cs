@@ -53,16 +53,22 @@ namespace WW.Cad.IO
 			return otherwise;
 		}
 
-		internal double D(int code, double otherwise = 0)
+		internal double Number(int code, string s)
 		{
-			string s = S(code);
 			double d;
-			if (s == null)
-				return otherwise;
 			if (!double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out d))
 				throw new DxfException("Bad number", new DxfMessage(Type + ": group " + code + " holds " + s));
 			return d;
 		}
+
+		internal double D(int code, double otherwise = 0)
+		{
+			string s = S(code);
+			return s == null ? otherwise : Number(code, s);
+		}
+
+		/// <summary>Every value of a group that stands more than once.</summary>
+		internal List<double> All(int code) { return Pairs.FindAll(p => p.Key == code).ConvertAll(p => Number(code, p.Value)); }
 
 		internal int I(int code) { return (int)D(code); }
 
@@ -109,7 +115,7 @@ namespace WW.Cad.IO
 						model.Header.InsUnits = (DrawingUnits)int.Parse(r.Pairs[units + 1].Value.Trim());
 				}
 				else if (r.Type == "LTYPE")
-					Get(model.LineTypes, r.S(2), n => new DxfLineType(n)).Pattern = r.Pairs.FindAll(p => p.Key == 49).ConvertAll(p => double.Parse(p.Value, CultureInfo.InvariantCulture)).ToArray();
+					Get(model.LineTypes, r.S(2), n => new DxfLineType(n)).Pattern = r.All(49).ToArray();
 				else if (r.Type == "STYLE")
 					Get(model.TextStyles, r.S(2), n => new DxfTextStyle(n));
 				else if (r.Type == "LAYER")
@@ -219,7 +225,7 @@ namespace WW.Cad.IO
 						if (lw.Vertices.Count == 0 || p.Key != 10 && p.Key != 20 && p.Key != 42)
 							continue;
 						DxfLwPolyline.Vertex v = lw.Vertices[lw.Vertices.Count - 1];
-						double d = double.Parse(p.Value, CultureInfo.InvariantCulture);
+						double d = r.Number(p.Key, p.Value);
 						if (p.Key == 10)
 							v.X = d;
 						else if (p.Key == 20)
@@ -268,10 +274,9 @@ namespace WW.Cad.IO
 					break;
 				case "SPLINE":
 					DxfSpline spline = new DxfSpline();
-					List<KeyValuePair<int, string>> fit = r.Pairs.FindAll(p => p.Key == 11 || p.Key == 21 || p.Key == 31);
-					for (int i = 0; i + 2 < fit.Count; i += 3)
-						spline.FitPoints.Add(new Point3D(double.Parse(fit[i].Value, CultureInfo.InvariantCulture),
-							double.Parse(fit[i + 1].Value, CultureInfo.InvariantCulture), double.Parse(fit[i + 2].Value, CultureInfo.InvariantCulture)));
+					List<double> fx = r.All(11), fy = r.All(21), fz = r.All(31);
+					for (int i = 0; i < fx.Count; i++)
+						spline.FitPoints.Add(new Point3D(fx[i], fy[i], fz[i]));
 					e = spline;
 					break;
 				default:
