@@ -121,9 +121,8 @@ namespace WW.Cad.IO
 				else if (r.Type == "LAYER")
 				{
 					DxfLayer layer = Get(model.Layers, r.S(2), n => new DxfLayer(n));
-					int index = r.I(62);
-					layer.Enabled = index >= 0;
-					int rgb = r.S(420) != null ? r.I(420) : System.Math.Abs(index) >= 1 && System.Math.Abs(index) <= 9 ? indexColors[System.Math.Abs(index) - 1] : 0xFFFFFF;
+					layer.Enabled = r.I(62) >= 0;
+					int rgb = Rgb(r, 0xFFFFFF);
 					layer.Color = Color.CreateFromRgb((byte)(rgb >> 16), (byte)(rgb >> 8), (byte)rgb);
 					layer.LineType = Get(model.LineTypes, r.S(6, "CONTINUOUS"), n => new DxfLineType(n));
 				}
@@ -148,6 +147,13 @@ namespace WW.Cad.IO
 				}
 			}
 			return model;
+		}
+
+		/// <summary>The true colour (group 420), else the standard colour of the index (62), else otherwise.</summary>
+		private static int Rgb(DxfRecord r, int otherwise)
+		{
+			int index = System.Math.Abs(r.I(62));
+			return r.S(420) != null ? r.I(420) : index >= 1 && index <= 9 ? indexColors[index - 1] : otherwise;
 		}
 
 		private static T Get<T>(DxfNamedCollection<T> collection, string name, Func<string, T> make) where T : DxfNamedObject
@@ -286,8 +292,7 @@ namespace WW.Cad.IO
 			string lineType = r.S(6);
 			if (lineType != null && lineType.ToUpper() != "BYLAYER")
 				e.LineType = Get(model.LineTypes, lineType, n => new DxfLineType(n));
-			int index = System.Math.Abs(r.I(62));
-			int rgb = r.S(420) != null ? r.I(420) : index >= 1 && index <= 9 ? indexColors[index - 1] : -1;
+			int rgb = Rgb(r, -1);
 			if (rgb >= 0)
 				e.Color = EntityColor.CreateFromRgb((byte)(rgb >> 16), (byte)(rgb >> 8), (byte)rgb);
 			return e;
