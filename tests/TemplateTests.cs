@@ -61,7 +61,7 @@ public class TemplateTests
 		Assert.True(model.LineTypes.Contains("BORDER"));
 		List<string> texts = model.ActiveLayout.Entities.FindAll(e => e is DxfText).ConvertAll(e => ((DxfText)e).Text);
 		Assert.Equal(new[] { "My survey", "Scale 1:500" }, texts);
-		Assert.Equal(1, model.ActiveLayout.Entities.FindAll(e => e is DxfLine).Count);
+		Assert.Single(model.ActiveLayout.Entities.FindAll(e => e is DxfLine));
 
 		Assert.True(export.ReadDrawing(border));
 		Assert.Equal(1, CadLib.lineArrayNum());

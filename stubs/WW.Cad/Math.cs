@@ -1,6 +1,5 @@
 // Replaces the commercial CAD library's geometry (WW.Math), which no registry serves:
 // points, vectors, 4x4 matrices (column vectors: A * B applies B first), bounds and arcs.
-using System;
 
 namespace WW.Math
 {
