@@ -479,9 +479,9 @@ namespace cadlibwrapper
 			modelExport.ZoomExtents();
 			try
 			{
-				// A name that contains .dwg in lower or upper case anywhere is written as DWG.
-				// Every other name is written as DXF.
-				if (drawingName.Contains(".dwg") || drawingName.Contains(".DWG"))
+				// A name whose extension is .dwg, in any case, is written as DWG. Every other name
+				// is written as DXF.
+				if (string.Compare(Path.GetExtension(drawingName), ".dwg", true) == 0)
 					WW.Cad.IO.DwgWriter.Write(drawingName, modelExport);
 				else
 					WW.Cad.IO.DxfWriter.Write(drawingName, modelExport);
@@ -1234,6 +1234,7 @@ namespace cadlibwrapper
 					Point pt1 = new Point(x[i], y[i]);
 					Point pt2 = new Point(x[i], y[i] + 1);
 					graphics.DrawLine(pen, pt1, pt2);
+					pen.Dispose();
 				}
 				else if (width < 3 || height < 3)
 				{
@@ -1243,6 +1244,7 @@ namespace cadlibwrapper
 					graphics.DrawLine(pen, pt1, pt2);
 					graphics.DrawRectangle(pen, x[i] - (int)(width / 2), y[i] - (int)(height / 2),
 						width, height);
+					pen.Dispose();
 				}
 				else
 				{
@@ -1278,6 +1280,7 @@ namespace cadlibwrapper
 							Rectangle dxfRectangle = new Rectangle(x[i] - width, y[i] - height, width * 2, height * 2);
 							dxfGraphics.Draw(graphics, dxfRectangle);
 							Pen pen = new Pen(Color.Black, 1);
+							pen.Dispose();
 						}
 						else
 						{
@@ -1315,6 +1318,7 @@ namespace cadlibwrapper
 			}
 			catch (Exception )
 			{
+				graphics.Dispose();
 				return false;
 			}
 
@@ -1362,6 +1366,7 @@ namespace cadlibwrapper
 			}
 			dxfRectangle = new Rectangle((int)0, (int)0, (int)cl3, (int)cl4);
 			dxfGraphics.Draw(graphics, dxfRectangle);
+			graphics.Dispose();
 			return true;
 		}
 
@@ -1397,6 +1402,7 @@ namespace cadlibwrapper
 			catch (Exception ex)
 			{
 				MessageBox.Show("Error occurred: " + ex.Message);
+				graphics.Dispose();
 				return false;
 			}
 
@@ -1514,6 +1520,7 @@ namespace cadlibwrapper
 					}
 					catch (Exception )
 					{
+						graphics.Dispose();
 						return false;
 					}
 				}
@@ -1531,10 +1538,12 @@ namespace cadlibwrapper
 					}
 					catch (Exception )
 					{
+						graphics.Dispose();
 						return false;
 					}
 				}
 			}
+			graphics.Dispose();
 			return true;
 		}
 	}
