@@ -630,13 +630,13 @@ namespace cadlibwrapper
 			}
 
 			WW.Cad.Model.Tables.DxfBlock modelSpace = acadModel.ModelLayout.OwnerBlock;
-			WW.Cad.Model.CloneContext cloneConext;
-			cloneConext = new WW.Cad.Model.CloneContext(acadModel, modelExport,
+			WW.Cad.Model.CloneContext cloneContext;
+			cloneContext = new WW.Cad.Model.CloneContext(acadModel, modelExport,
 				  WW.Cad.Model.ReferenceResolutionType.OnlyResolveReferencesToCloned);
 
 			foreach (WW.Cad.Model.Tables.DxfLineType lineType in acadModel.LineTypes)
 			{
-				WW.Cad.Model.Tables.DxfLineType ltype = (WW.Cad.Model.Tables.DxfLineType)lineType.Clone(cloneConext);
+				WW.Cad.Model.Tables.DxfLineType ltype = (WW.Cad.Model.Tables.DxfLineType)lineType.Clone(cloneContext);
 				try
 				{
 					modelExport.LineTypes.Add(ltype);
@@ -667,7 +667,7 @@ namespace cadlibwrapper
 				if (found == true)
 					continue;
 
-				WW.Cad.Model.Tables.DxfTextStyle ty = (WW.Cad.Model.Tables.DxfTextStyle)textStyle.Clone(cloneConext);
+				WW.Cad.Model.Tables.DxfTextStyle ty = (WW.Cad.Model.Tables.DxfTextStyle)textStyle.Clone(cloneContext);
 				try
 				{
 					modelExport.TextStyles.Add(ty);
@@ -678,7 +678,7 @@ namespace cadlibwrapper
 			}
 			// References are resolved only after all the clones are added, so that cloned text
 			// styles can point at line types or other clones in the target model.
-			cloneConext.ResolveReferences();
+			cloneContext.ResolveReferences();
 			return true;
 		}
 
@@ -700,13 +700,13 @@ namespace cadlibwrapper
 			}
 
 			WW.Cad.Model.Tables.DxfBlock modelSpace = borderModel.ModelLayout.OwnerBlock;
-			WW.Cad.Model.CloneContext cloneConext;
-			cloneConext = new WW.Cad.Model.CloneContext(borderModel, modelExport,
+			WW.Cad.Model.CloneContext cloneContext;
+			cloneContext = new WW.Cad.Model.CloneContext(borderModel, modelExport,
 				  WW.Cad.Model.ReferenceResolutionType.OnlyResolveReferencesToCloned);
 
 			foreach (WW.Cad.Model.Tables.DxfLayer layer in borderModel.Layers)
 			{
-				WW.Cad.Model.Tables.DxfLayer l = (WW.Cad.Model.Tables.DxfLayer)layer.Clone(cloneConext);
+				WW.Cad.Model.Tables.DxfLayer l = (WW.Cad.Model.Tables.DxfLayer)layer.Clone(cloneContext);
 				try
 				{
 					modelExport.Layers.Add(l);
@@ -718,7 +718,7 @@ namespace cadlibwrapper
 
 			foreach (WW.Cad.Model.Tables.DxfLineType lineType in borderModel.LineTypes)
 			{
-				WW.Cad.Model.Tables.DxfLineType ltype = (WW.Cad.Model.Tables.DxfLineType)lineType.Clone(cloneConext);
+				WW.Cad.Model.Tables.DxfLineType ltype = (WW.Cad.Model.Tables.DxfLineType)lineType.Clone(cloneContext);
 				try
 				{
 					modelExport.LineTypes.Add(ltype);
@@ -730,7 +730,7 @@ namespace cadlibwrapper
 
 			foreach (WW.Cad.Model.Tables.DxfTextStyle textStyle in borderModel.TextStyles)
 			{
-				WW.Cad.Model.Tables.DxfTextStyle ty = (WW.Cad.Model.Tables.DxfTextStyle)textStyle.Clone(cloneConext);
+				WW.Cad.Model.Tables.DxfTextStyle ty = (WW.Cad.Model.Tables.DxfTextStyle)textStyle.Clone(cloneContext);
 				try
 				{
 					modelExport.TextStyles.Add(ty);
@@ -742,7 +742,7 @@ namespace cadlibwrapper
 
 			foreach (WW.Cad.Model.Entities.DxfEntity entity in borderModel.Entities)
 			{
-				WW.Cad.Model.Entities.DxfEntity e = (WW.Cad.Model.Entities.DxfEntity)entity.Clone(cloneConext);
+				WW.Cad.Model.Entities.DxfEntity e = (WW.Cad.Model.Entities.DxfEntity)entity.Clone(cloneContext);
 				// The cast throws for anything that is not DxfText, and that sends the entity down
 				// the plain-add path in the catch.
 				try  // Test for DxfText
@@ -766,7 +766,7 @@ namespace cadlibwrapper
 				}
 			}
 
-			cloneConext.ResolveReferences();
+			cloneContext.ResolveReferences();
 			return true;
 		}
 
