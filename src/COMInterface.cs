@@ -406,8 +406,8 @@ namespace cadlibwrapper
 			// leaves the previous drawing's data in place.
 			ResetArrays();
 
-			int c1 = modelImport.Layers.Count();
-			for (int i = 0; i < c1; i++)
+			int layerCount = modelImport.Layers.Count();
+			for (int i = 0; i < layerCount; i++)
 			{
 				WW.Cad.Model.Tables.DxfLayer l = modelImport.Layers[i];
 				LayerData ld;
@@ -491,18 +491,18 @@ namespace cadlibwrapper
 				MessageBox.Show(ex.Message);
 				return false;
 			}
-			catch (System.IO.IOException ex2)
+			catch (System.IO.IOException ex)
 			{
-				MessageBox.Show(ex2.Message);
+				MessageBox.Show(ex.Message);
 				return false;
 			}
-			catch (WW.Cad.Base.DxfException ex3)
+			catch (WW.Cad.Base.DxfException ex)
 			{
-				string s = ex3.Message;
+				string s = ex.Message;
 				s += "\r\n";
 				// A DxfException can carry several messages. They are appended one per line so the
 				// whole list appears in a single message box.
-				WW.Cad.Base.DxfMessage[] messages = ex3.Messages;
+				WW.Cad.Base.DxfMessage[] messages = ex.Messages;
 				if (messages != null)
 				{
 					for (int i = 0; i < messages.Length; i++)
@@ -667,10 +667,10 @@ namespace cadlibwrapper
 				if (found == true)
 					continue;
 
-				WW.Cad.Model.Tables.DxfTextStyle ty = (WW.Cad.Model.Tables.DxfTextStyle)textStyle.Clone(cloneContext);
+				WW.Cad.Model.Tables.DxfTextStyle style = (WW.Cad.Model.Tables.DxfTextStyle)textStyle.Clone(cloneContext);
 				try
 				{
-					modelExport.TextStyles.Add(ty);
+					modelExport.TextStyles.Add(style);
 				}
 				catch (Exception )
 				{
@@ -730,10 +730,10 @@ namespace cadlibwrapper
 
 			foreach (WW.Cad.Model.Tables.DxfTextStyle textStyle in borderModel.TextStyles)
 			{
-				WW.Cad.Model.Tables.DxfTextStyle ty = (WW.Cad.Model.Tables.DxfTextStyle)textStyle.Clone(cloneContext);
+				WW.Cad.Model.Tables.DxfTextStyle style = (WW.Cad.Model.Tables.DxfTextStyle)textStyle.Clone(cloneContext);
 				try
 				{
-					modelExport.TextStyles.Add(ty);
+					modelExport.TextStyles.Add(style);
 				}
 				catch (Exception )
 				{
@@ -1058,15 +1058,15 @@ namespace cadlibwrapper
 			if (strName.Contains(".dwg") == false)
 				strName = strName + ".dwg";
 
-			string strPath1 = strPath;
-			strPath1 = strPath1 + "\\";
-			strPath1 = strPath1 + strName;
+			string filePath = strPath;
+			filePath = filePath + "\\";
+			filePath = filePath + strName;
 
 			WW.Cad.Model.DxfModel symModel;
 
 			try
 			{
-				symModel = WW.Cad.IO.DwgReader.Read(strPath1);
+				symModel = WW.Cad.IO.DwgReader.Read(filePath);
 			}
 			catch (Exception )
 			{
@@ -1170,7 +1170,7 @@ namespace cadlibwrapper
 			System.Collections.Generic.List<double> scale,
 			System.Collections.Generic.List<double> ang, int printType)
 		{
-			WW.Cad.Model.DxfModel model2 = null;
+			WW.Cad.Model.DxfModel symModel = null;
 
 			if (printType == 2)
 			{
@@ -1181,9 +1181,9 @@ namespace cadlibwrapper
 			try
 			{
 				if (string.Compare(Path.GetExtension(fileName), ".dwg", true) == 0)
-					model2 = WW.Cad.IO.DwgReader.Read(fileName);
+					symModel = WW.Cad.IO.DwgReader.Read(fileName);
 				else
-					model2 = WW.Cad.IO.DxfReader.Read(fileName);
+					symModel = WW.Cad.IO.DxfReader.Read(fileName);
 			}
 			catch (Exception )
 			{
@@ -1191,12 +1191,12 @@ namespace cadlibwrapper
 			}
 			WW.Cad.Drawing.GDI.GDIGraphics3D dxfGraphics;
 			dxfGraphics = new WW.Cad.Drawing.GDI.GDIGraphics3D(WW.Cad.Drawing.GraphicsConfig.WhiteBackgroundCorrectForBackColor);
-			dxfGraphics.CreateDrawables(model2);
+			dxfGraphics.CreateDrawables(symModel);
 
 			WW.Math.Bounds3D bounds;
-			WW.Math.Matrix4D m4 = WW.Math.Matrix4D.Identity;
+			WW.Math.Matrix4D modelTransform = WW.Math.Matrix4D.Identity;
 			bounds = new WW.Math.Bounds3D();
-			dxfGraphics.BoundingBox(bounds, m4);
+			dxfGraphics.BoundingBox(bounds, modelTransform);
 
 			// reset scale
 			double scalex = bounds.Max.X - bounds.Min.X;
@@ -1264,7 +1264,7 @@ namespace cadlibwrapper
 							// RotateZ is given ang[i] unchanged, so the caller's angles have to be
 							// in radians.
 							WW.Math.Matrix4D r = WW.Math.Transformation4D.RotateZ(ang[i]);
-							dxfGraphics.To2DTransform = to2DInsert * r * m4;
+							dxfGraphics.To2DTransform = to2DInsert * r * modelTransform;
 							Rectangle dxfRectangle = new Rectangle(x[i] - width, y[i] - height, width * 2, height * 2);
 							dxfGraphics.Draw(graphics, dxfRectangle);
 						}
@@ -1276,7 +1276,7 @@ namespace cadlibwrapper
 								   new WW.Math.Point3D(x[i] + xc + width, y[i] + yc + height, 0),
 								   new WW.Math.Point3D(x[i] + xc, y[i] + yc, 0));
 							WW.Math.Matrix4D r = WW.Math.Transformation4D.RotateZ(ang[i]);
-							dxfGraphics.To2DTransform = to2DInsert * r * m4;
+							dxfGraphics.To2DTransform = to2DInsert * r * modelTransform;
 							Rectangle dxfRectangle = new Rectangle(x[i] - width, y[i] - height, width * 2, height * 2);
 							dxfGraphics.Draw(graphics, dxfRectangle);
 							Pen pen = new Pen(Color.Black, 1);
@@ -1292,7 +1292,7 @@ namespace cadlibwrapper
 								new WW.Math.Point3D(x[i] + xc + width, y[i] - yc - height, 0),
 								new WW.Math.Point3D(x[i] + xc, y[i] - yc, 0));
 							WW.Math.Matrix4D r = WW.Math.Transformation4D.RotateZ(ang[i]);
-							dxfGraphics.To2DTransform = to2DInsert * r * m4;
+							dxfGraphics.To2DTransform = to2DInsert * r * modelTransform;
 							Rectangle dxfRectangle = new Rectangle(x[i] - width, y[i] - height, width * 2, height * 2);
 							dxfGraphics.Draw(graphics, dxfRectangle);
 						}
@@ -1306,15 +1306,15 @@ namespace cadlibwrapper
 		//
 		public bool DrawSymbolFunc(string fileName, IntPtr hdc, int xsize, int ysize, ref double xl, ref double yl, ref double xr, ref double yr)
 		{
-			WW.Cad.Model.DxfModel model2 = null;
+			WW.Cad.Model.DxfModel symModel = null;
 			Graphics graphics;
 			graphics = Graphics.FromHdc(hdc);
 			try
 			{
 				if (string.Compare(Path.GetExtension(fileName), ".dwg", true) == 0)
-					model2 = WW.Cad.IO.DwgReader.Read(fileName);
+					symModel = WW.Cad.IO.DwgReader.Read(fileName);
 				else
-					model2 = WW.Cad.IO.DxfReader.Read(fileName);
+					symModel = WW.Cad.IO.DxfReader.Read(fileName);
 			}
 			catch (Exception )
 			{
@@ -1324,12 +1324,12 @@ namespace cadlibwrapper
 
 			WW.Cad.Drawing.GDI.GDIGraphics3D dxfGraphics;
 			dxfGraphics = new WW.Cad.Drawing.GDI.GDIGraphics3D(WW.Cad.Drawing.GraphicsConfig.WhiteBackgroundCorrectForBackColor);
-			dxfGraphics.CreateDrawables(model2);
+			dxfGraphics.CreateDrawables(symModel);
 
 			WW.Math.Bounds3D bounds;
-			WW.Math.Matrix4D m4 = WW.Math.Matrix4D.Identity;
+			WW.Math.Matrix4D modelTransform = WW.Math.Matrix4D.Identity;
 			bounds = new WW.Math.Bounds3D();
-			dxfGraphics.BoundingBox(bounds, m4);
+			dxfGraphics.BoundingBox(bounds, modelTransform);
 
 			double xc = bounds.Max.X;
 			double yc = bounds.Max.Y;
@@ -1349,8 +1349,8 @@ namespace cadlibwrapper
 
 			int cl1 = (int)graphics.VisibleClipBounds.Y;
 			int cl2 = (int)graphics.VisibleClipBounds.X;
-			double cl3 = graphics.VisibleClipBounds.Width;
-			double cl4 = graphics.VisibleClipBounds.Height;
+			double clipWidth = graphics.VisibleClipBounds.Width;
+			double clipHeight = graphics.VisibleClipBounds.Height;
 
 			Rectangle dxfRectangle;
 			if (bounds != null)
@@ -1359,12 +1359,12 @@ namespace cadlibwrapper
 				// at the bottom so the drawing is not upside down. Its aspect ratio is not kept.
 				WW.Math.Matrix4D to2DViewport = WW.Cad.Base.DxfUtil.GetScaleTransform(
 					bounds.Corner1, bounds.Corner2, bounds.Center,
-					new WW.Math.Point3D(0, cl4, 0),
-					new WW.Math.Point3D(cl3, 0, 0),
-					new WW.Math.Point3D(cl3 / 2, cl4 / 2, 0));
-				dxfGraphics.To2DTransform = to2DViewport * m4;
+					new WW.Math.Point3D(0, clipHeight, 0),
+					new WW.Math.Point3D(clipWidth, 0, 0),
+					new WW.Math.Point3D(clipWidth / 2, clipHeight / 2, 0));
+				dxfGraphics.To2DTransform = to2DViewport * modelTransform;
 			}
-			dxfRectangle = new Rectangle((int)0, (int)0, (int)cl3, (int)cl4);
+			dxfRectangle = new Rectangle((int)0, (int)0, (int)clipWidth, (int)clipHeight);
 			dxfGraphics.Draw(graphics, dxfRectangle);
 			graphics.Dispose();
 			return true;
@@ -1375,7 +1375,7 @@ namespace cadlibwrapper
 		//
 		public bool DrawBorderFunc(string fileName, ref int width, ref int height, IntPtr hdc, List<string> inList, List<string> outList, double plotRotation, bool printing)
 		{
-			WW.Cad.Model.DxfModel model2 = null;
+			WW.Cad.Model.DxfModel borderModel = null;
 			Graphics graphics;
 			graphics = Graphics.FromHdc(hdc);
 			if (printing == true)
@@ -1395,9 +1395,9 @@ namespace cadlibwrapper
 			try
 			{
 				if (string.Compare(Path.GetExtension(fileName), ".dwg", true) == 0)
-					model2 = WW.Cad.IO.DwgReader.Read(fileName);
+					borderModel = WW.Cad.IO.DwgReader.Read(fileName);
 				else
-					model2 = WW.Cad.IO.DxfReader.Read(fileName);
+					borderModel = WW.Cad.IO.DxfReader.Read(fileName);
 			}
 			catch (Exception ex)
 			{
@@ -1408,7 +1408,7 @@ namespace cadlibwrapper
 
 			// Field texts in the border are replaced by the host's values before drawing. Matching
 			// is done on the upper-cased text, so the entries in inList must be in upper case.
-			foreach (WW.Cad.Model.Entities.DxfEntity entity in model2.Entities)
+			foreach (WW.Cad.Model.Entities.DxfEntity entity in borderModel.Entities)
 			{
 				try  // Test for DxfText
 				{
@@ -1437,7 +1437,7 @@ namespace cadlibwrapper
 			while (plotRotation < 0)
 				plotRotation = plotRotation + 360;
 
-			foreach (WW.Cad.Model.Entities.DxfEntity entity in model2.Entities)
+			foreach (WW.Cad.Model.Entities.DxfEntity entity in borderModel.Entities)
 			{
 				try  // Test for DxfInsert
 				{
@@ -1457,11 +1457,11 @@ namespace cadlibwrapper
 
 			WW.Cad.Drawing.GDI.GDIGraphics3D dxfGraphics;
 			dxfGraphics = new WW.Cad.Drawing.GDI.GDIGraphics3D(WW.Cad.Drawing.GraphicsConfig.WhiteBackgroundCorrectForBackColor);
-			dxfGraphics.CreateDrawables(model2);
+			dxfGraphics.CreateDrawables(borderModel);
 			WW.Math.Bounds3D bounds;
-			WW.Math.Matrix4D m4 = WW.Math.Matrix4D.Identity;
+			WW.Math.Matrix4D modelTransform = WW.Math.Matrix4D.Identity;
 			bounds = new WW.Math.Bounds3D();
-			dxfGraphics.BoundingBox(bounds, m4);
+			dxfGraphics.BoundingBox(bounds, modelTransform);
 
 
 			double xc = bounds.Max.X;
@@ -1476,44 +1476,44 @@ namespace cadlibwrapper
 
 			int cl1 = (int)graphics.VisibleClipBounds.Y;
 			int cl2 = (int)graphics.VisibleClipBounds.X;
-			int cl3 = (int)graphics.VisibleClipBounds.Width;
-			int cl4 = (int)graphics.VisibleClipBounds.Height;
+			int clipWidth = (int)graphics.VisibleClipBounds.Width;
+			int clipHeight = (int)graphics.VisibleClipBounds.Height;
 
 			if (bounds != null)
 			{
 				// Test aspect ration
 				double aspect = (bounds.Corner2.Y - bounds.Corner1.Y) / (bounds.Corner2.X - bounds.Corner1.X);
-				double aspect2 = (double)height / (double)width;
-				double d1 = 0;
-				double d2 = 0;
+				double pageAspect = (double)height / (double)width;
+				double drawX = 0;
+				double drawY = 0;
 
 
-				double d3, d4;
+				double drawWidth, drawHeight;
 				// When the page is relatively wider than the border, the height is kept and the
-				// width shrinks. For example, with a 2:1 border aspect on an 800x1000 page, d4=800
-				// and d3=400.
-				if (aspect2 < aspect)
+				// width shrinks. For example, with a 2:1 border aspect on a page 1000 wide and 800
+				// high, drawHeight=800 and drawWidth=400.
+				if (pageAspect < aspect)
 				{
-					d4 = height;
-					d3 = height / aspect;
+					drawHeight = height;
+					drawWidth = height / aspect;
 				}
 				else
 				{
-					d3 = width;
-					d4 = width * aspect;
+					drawWidth = width;
+					drawHeight = width * aspect;
 				}
 				// The size actually used is returned through width and height.
-				width = (int)d3;
-				height = (int)d4;
+				width = (int)drawWidth;
+				height = (int)drawHeight;
 
 				if (printing == true)
 				{
 					WW.Math.Matrix4D to2DViewport = WW.Cad.Base.DxfUtil.GetScaleTransform(
 						bounds.Corner1, bounds.Corner2,
-						new WW.Math.Point3D(d1, d2, 0),
-						new WW.Math.Point3D(d3, d4, 0));
-					dxfGraphics.To2DTransform = to2DViewport * m4;
-					Rectangle dxfRectangle = new Rectangle((int)d1, (int)d2, (int)d3, (int)d4);
+						new WW.Math.Point3D(drawX, drawY, 0),
+						new WW.Math.Point3D(drawWidth, drawHeight, 0));
+					dxfGraphics.To2DTransform = to2DViewport * modelTransform;
+					Rectangle dxfRectangle = new Rectangle((int)drawX, (int)drawY, (int)drawWidth, (int)drawHeight);
 					try
 					{
 						dxfGraphics.Draw(graphics, dxfRectangle);
@@ -1528,10 +1528,10 @@ namespace cadlibwrapper
 				{
 					WW.Math.Matrix4D to2DViewport = WW.Cad.Base.DxfUtil.GetScaleTransform(
 						bounds.Corner1, bounds.Corner2,
-						new WW.Math.Point3D(d1, d2, 0),
-						new WW.Math.Point3D(d3, d4, 0));
-					dxfGraphics.To2DTransform = to2DViewport * m4;
-					Rectangle dxfRectangle = new Rectangle((int)d1, (int)d2, (int)d3, (int)d4);
+						new WW.Math.Point3D(drawX, drawY, 0),
+						new WW.Math.Point3D(drawWidth, drawHeight, 0));
+					dxfGraphics.To2DTransform = to2DViewport * modelTransform;
+					Rectangle dxfRectangle = new Rectangle((int)drawX, (int)drawY, (int)drawWidth, (int)drawHeight);
 					try
 					{
 						dxfGraphics.Draw(graphics, dxfRectangle);
