@@ -66,8 +66,7 @@ namespace cadlibwrapper
 			WW.Cad.Model.Color c = layerDataArray[pos].color;
 			// Packs the layer colour as R + G*256 + B*65536, so pure red (255,0,0) gives 255 and
 			// pure blue (0,0,255) gives 16711680. getDxfColorValue unpacks the same layout.
-			int col = c.R + c.G * 256 + c.B * 256 * 256;
-			return col;
+			return c.R + c.G * 256 + c.B * 256 * 256;
 		}
 		public static string layerLtypeName(int pos)
 		{
@@ -252,9 +251,6 @@ namespace cadlibwrapper
 		{
 			WW.Cad.Model.Entities.DxfArc arc = EntityWalker.arcArray[pos];
 			WW.Math.Point3D center = arc.Center;
-			double start = arc.StartAngle;
-			double end = arc.EndAngle;
-			double radius = arc.Radius;
 			// The start and end points come from the library's arc geometry, so they follow its
 			// angle convention and not a hand-made cos/sin.
 			WW.Math.Geometry.Arc2D arc2D = new WW.Math.Geometry.Arc2D(center.X, center.Y, arc.Radius, arc.StartAngle,
@@ -444,8 +440,7 @@ namespace cadlibwrapper
 
 			// The export model is always created at Dxf15, whatever the fileType and version
 			// arguments say.
-			WW.Cad.Model.DxfVersion aversion = WW.Cad.Model.DxfVersion.Dxf15;
-			modelExport = new WW.Cad.Model.DxfModel(aversion);
+			modelExport = new WW.Cad.Model.DxfModel(WW.Cad.Model.DxfVersion.Dxf15);
 
 			modelExport.MLeaderStyles.Clear();
 			WW.Cad.Model.DxfHeader h = modelExport.Header;
@@ -629,7 +624,6 @@ namespace cadlibwrapper
 				return false;
 			}
 
-			WW.Cad.Model.Tables.DxfBlock modelSpace = acadModel.ModelLayout.OwnerBlock;
 			WW.Cad.Model.CloneContext cloneContext;
 			cloneContext = new WW.Cad.Model.CloneContext(acadModel, modelExport,
 				  WW.Cad.Model.ReferenceResolutionType.OnlyResolveReferencesToCloned);
@@ -699,7 +693,6 @@ namespace cadlibwrapper
 				return false;
 			}
 
-			WW.Cad.Model.Tables.DxfBlock modelSpace = borderModel.ModelLayout.OwnerBlock;
 			WW.Cad.Model.CloneContext cloneContext;
 			cloneContext = new WW.Cad.Model.CloneContext(borderModel, modelExport,
 				  WW.Cad.Model.ReferenceResolutionType.OnlyResolveReferencesToCloned);
@@ -956,12 +949,11 @@ namespace cadlibwrapper
 			if (Math.Abs(z) > 1.0E+10)
 				z = 0;
 			WW.Math.Point3D pos = new WW.Math.Point3D(x, y, z);
-			WW.Math.Point3D pos2 = new WW.Math.Point3D(x, y, z);
 
 			WW.Cad.Model.Entities.DxfText text = new WW.Cad.Model.Entities.DxfText(textStr, pos, height);
 			text.Layer = getDxfLayer(layerID);
 			text.Color = getDxfColorValue(color);
-			text.AlignmentPoint2 = pos2;
+			text.AlignmentPoint2 = pos;
 
 			if (bestStyle != -1)
 				text.Style = modelExport.TextStyles[bestStyle];;
@@ -1058,9 +1050,7 @@ namespace cadlibwrapper
 			if (strName.Contains(".dwg") == false)
 				strName = strName + ".dwg";
 
-			string filePath = strPath;
-			filePath = filePath + "\\";
-			filePath = filePath + strName;
+			string filePath = strPath + "\\" + strName;
 
 			WW.Cad.Model.DxfModel symModel;
 
@@ -1074,7 +1064,6 @@ namespace cadlibwrapper
 			}
 			WW.Cad.Model.Tables.DxfBlock block = new WW.Cad.Model.Tables.DxfBlock(blockName);
 
-			WW.Cad.Model.Tables.DxfBlock modelSpace = symModel.ModelLayout.OwnerBlock;
 			WW.Cad.Model.CloneContext cloneContext;
 			cloneContext = new WW.Cad.Model.CloneContext(symModel, modelExport,
 					WW.Cad.Model.ReferenceResolutionType.OnlyResolveReferencesToCloned);
@@ -1135,8 +1124,7 @@ namespace cadlibwrapper
 					WW.Math.Point3D pos = new WW.Math.Point3D(x, y, z);
 					WW.Cad.Model.Entities.DxfInsert insert = new WW.Cad.Model.Entities.DxfInsert(block, pos);
 					insert.Layer = getDxfLayer(layerName);
-					WW.Math.Vector3D scale1 = new WW.Math.Vector3D(scale, scale, scale);
-					insert.ScaleFactor = scale1;
+					insert.ScaleFactor = new WW.Math.Vector3D(scale, scale, scale);
 
 					// Turns a clockwise-from-north bearing into a counterclockwise-from-east
 					// angle, kept within 0 to 360. For example, a bearing of 30 becomes 420, which
@@ -1252,10 +1240,6 @@ namespace cadlibwrapper
 					{
 						if (printType == 2)  // Print preview
 						{
-							Region originalClip = graphics.Clip;
-							float dpiX = graphics.DpiX;
-							float dpiY = graphics.DpiY;
-							System.Drawing.Drawing2D.Matrix originalTransform = graphics.Transform;
 							WW.Math.Matrix4D to2DInsert = WW.Cad.Base.DxfUtil.GetScaleTransform(
 								   bounds.Corner1, bounds.Corner2, bounds.Center,
 								   new WW.Math.Point3D(x[i] + xc - width, y[i] + yc - height, 0),
@@ -1279,8 +1263,6 @@ namespace cadlibwrapper
 							dxfGraphics.To2DTransform = to2DInsert * r * modelTransform;
 							Rectangle dxfRectangle = new Rectangle(x[i] - width, y[i] - height, width * 2, height * 2);
 							dxfGraphics.Draw(graphics, dxfRectangle);
-							Pen pen = new Pen(Color.Black, 1);
-							pen.Dispose();
 						}
 						else
 						{
@@ -1331,14 +1313,6 @@ namespace cadlibwrapper
 			bounds = new WW.Math.Bounds3D();
 			dxfGraphics.BoundingBox(bounds, modelTransform);
 
-			double xc = bounds.Max.X;
-			double yc = bounds.Max.Y;
-			double xd = bounds.Min.X;
-			double yd = bounds.Min.Y;
-
-			double cx = (bounds.Max.X + bounds.Min.X) / 2;
-			double cy = (bounds.Max.Y - bounds.Min.Y) / 2;
-
 			// Returns the symbol's drawing extents in its own units.
 			xl = bounds.Min.X;
 			yl = bounds.Min.Y;
@@ -1347,8 +1321,6 @@ namespace cadlibwrapper
 
 			graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
 
-			int cl1 = (int)graphics.VisibleClipBounds.Y;
-			int cl2 = (int)graphics.VisibleClipBounds.X;
 			double clipWidth = graphics.VisibleClipBounds.Width;
 			double clipHeight = graphics.VisibleClipBounds.Height;
 
@@ -1387,10 +1359,8 @@ namespace cadlibwrapper
 			// The visible clip size is measured after the page unit has been set, so width and
 			// height are given in the printing units when printing.
 			RectangleF rect = graphics.VisibleClipBounds;
-			int w1 = (int)rect.Width;
-			int h1 = (int)rect.Height;
-			width = w1;
-			height = h1;
+			width = (int)rect.Width;
+			height = (int)rect.Height;
 
 			try
 			{
@@ -1446,8 +1416,7 @@ namespace cadlibwrapper
 					// rotation so that the north arrow follows the plot.
 					if (insert.Block.Name.ToUpper().Contains("NORTH"))
 					{
-						double rotation = insert.Rotation;
-						insert.Rotation = rotation - plotRotation * Math.PI / 180;
+						insert.Rotation -= plotRotation * Math.PI / 180;
 					}
 				}
 				catch ( Exception )
@@ -1464,20 +1433,7 @@ namespace cadlibwrapper
 			dxfGraphics.BoundingBox(bounds, modelTransform);
 
 
-			double xc = bounds.Max.X;
-			double yc = bounds.Max.Y;
-			double xd = bounds.Min.X;
-			double yd = bounds.Min.Y;
-
-			double cx = (bounds.Max.X + bounds.Min.X) / 2;
-			double cy = (bounds.Max.Y - bounds.Min.Y) / 2;
-
 			graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
-
-			int cl1 = (int)graphics.VisibleClipBounds.Y;
-			int cl2 = (int)graphics.VisibleClipBounds.X;
-			int clipWidth = (int)graphics.VisibleClipBounds.Width;
-			int clipHeight = (int)graphics.VisibleClipBounds.Height;
 
 			if (bounds != null)
 			{
