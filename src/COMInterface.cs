@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using System.Drawing;
-using System.Drawing.Printing;
 
 namespace cadlibwrapper
 {
@@ -956,7 +955,7 @@ namespace cadlibwrapper
 			text.AlignmentPoint2 = pos;
 
 			if (bestStyle != -1)
-				text.Style = modelExport.TextStyles[bestStyle];;
+				text.Style = modelExport.TextStyles[bestStyle];
 			
 			if (justification == 1)
 				text.HorizontalAlignment = WW.Cad.Model.Entities.TextHorizontalAlignment.Center;
@@ -1198,7 +1197,7 @@ namespace cadlibwrapper
 				// Both half-sizes are set to the larger bounds extent times the scale, so the
 				// symbol fits in a square cell.
 				int width = (int)(scalex * scale[i]);
-				int height = ((int)(scaley * scale[i]));
+				int height = (int)(scaley * scale[i]);
 				if (width > height)
 					height = width;
 				else
@@ -1230,7 +1229,7 @@ namespace cadlibwrapper
 					Point pt1 = new Point(x[i], y[i]);
 					Point pt2 = new Point(x[i], y[i] + 1);
 					graphics.DrawLine(pen, pt1, pt2);
-					graphics.DrawRectangle(pen, x[i] - (int)(width / 2), y[i] - (int)(height / 2),
+					graphics.DrawRectangle(pen, x[i] - width / 2, y[i] - height / 2,
 						width, height);
 					pen.Dispose();
 				}
@@ -1336,7 +1335,7 @@ namespace cadlibwrapper
 					new WW.Math.Point3D(clipWidth / 2, clipHeight / 2, 0));
 				dxfGraphics.To2DTransform = to2DViewport * modelTransform;
 			}
-			dxfRectangle = new Rectangle((int)0, (int)0, (int)clipWidth, (int)clipHeight);
+			dxfRectangle = new Rectangle(0, 0, (int)clipWidth, (int)clipHeight);
 			dxfGraphics.Draw(graphics, dxfRectangle);
 			graphics.Dispose();
 			return true;
